@@ -167,11 +167,11 @@ namespace WPFExcelReport
                     if (CellValue == "")
                     {
                         CellValue = dwABPOS["ABPBESCHICH"].ToString().Trim();
-                        exAgent.SetCellValue(8, 6, CellValue);
-                        exAgent.SetCellValue(34, 6, CellValue);
-                        exAgent.SetCellValue(60, 6, CellValue);
-                        exAgent.SetCellValue(86, 6, CellValue);
                     }
+                    exAgent.SetCellValue(8, 6, CellValue);
+                    exAgent.SetCellValue(34, 6, CellValue);
+                    exAgent.SetCellValue(60, 6, CellValue);
+                    exAgent.SetCellValue(86, 6, CellValue);
 
                     CellValue = dwABPOS["REASON"].ToString().Trim().Replace("       ", "");
                     exAgent.SetCellValue(9, 4, CellValue);

@@ -9,11 +9,7 @@ using Microsoft.Win32;
 
 using ReflectionStudio.Components.UserControls;
 using ReflectionStudio.Core.Helpers;
-using ReflectionStudio.Components.Dialogs;
-using ReflectionStudio.Core.Commands;
-using ReflectionStudio.Core.Data;
 using ReflectionStudio.Core.Events;
-using ReflectionStudio.Core.Extensions;
 
 namespace WPFExcelReport
 {

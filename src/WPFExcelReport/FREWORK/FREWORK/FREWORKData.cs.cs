@@ -4,8 +4,6 @@ using System.Windows;
 using System.Data;
 using System.Data.OracleClient;
 
-using ReflectionStudio.Core.Data;
-using ReflectionStudio.Core.Extensions;
 using ReflectionStudio.Core.Events;
 namespace WPFExcelReport
 {
