@@ -60,13 +60,14 @@ namespace WPFExcelReport
         {
             IRow wsRow = sheet.GetRow(row - 1) ?? sheet.CreateRow(row - 1);
             ICell cell = wsRow.GetCell(col - 1) ?? wsRow.CreateCell(col - 1);
-            if (value is string)
+            TypeCode code = Convert.GetTypeCode(value);
+            if (code >= TypeCode.SByte && code <= TypeCode.Decimal)
             {
-                cell.SetCellValue((string)value);
+                cell.SetCellValue(Convert.ToDouble(value));
             }
             else
             {
-                cell.SetCellValue(Convert.ToDouble(value));
+                cell.SetCellValue(Convert.ToString(value));
             }
         }
 

@@ -88,8 +88,8 @@ namespace WPFExcelReport
         /// </summary>
         private void InitDataBinding()
         {
-            setUI.Tables.Add("ABPOS");
-            setUI.Tables.Add("WBBST");
+            if (!setUI.Tables.Contains("ABPOS")) setUI.Tables.Add("ABPOS");
+            if (!setUI.Tables.Contains("WBBST")) setUI.Tables.Add("WBBST");
 
             #region 读取ABPOS数据
             orlReadCommand = OracleDB.CreateCommand();
