@@ -11,7 +11,6 @@ namespace WPFExcelReport
     class FREWORKReport : BaseReport
     {
         #region Variabls
-             private byte[] b;
         private string WBBAUFKRS;
         private string WBBAUFLFD;
         private string WBBAUFPOS;
@@ -75,7 +74,7 @@ namespace WPFExcelReport
                 int rowPage = 26;
                 int k = 11;
                 i = j;
-                bool IF = true;
+                bool FirstMaterial = true;
                 decimal tmpDQUANTITY = 0;
                 foreach (DataRow dwWBBST in dtSource.Rows)
                 {
@@ -99,10 +98,10 @@ namespace WPFExcelReport
                             exAgent.SetCellValue(i - 3, Col + 15, strMaterial);
                         }
                     }
-                    if (row1 == 0 && IF)
+                    if (row1 == 0 && FirstMaterial)
                     {
                         exAgent.SetCellValue(i - 3, Col + 15, strMaterial);
-                        IF = false;
+                        FirstMaterial = false;
                     }
                     exAgent.SetCellValue(i, Col, strWBBSTKNR);
                     exAgent.SetCellValue(i, Col + 5, tmpDQUANTITY);
@@ -261,7 +260,7 @@ namespace WPFExcelReport
                 int rowPage = 26;
                 int k = 11;
                 i = j;
-                bool IF = true;
+                bool FirstMaterial = true;
                 decimal tmpDQUANTITY = 0;
                 foreach (DataRow dwWBBST in dtSource.Rows)
                 {
@@ -286,10 +285,10 @@ namespace WPFExcelReport
                             exAgent.SetCellValue(i - 3, Col + 11, strMaterial);
                         }
                     }
-                    if (row1 == 0 && IF)
+                    if (row1 == 0 && FirstMaterial)
                     {
                         exAgent.SetCellValue(i - 3, Col + 11, strMaterial);
-                        IF = false;
+                        FirstMaterial = false;
                     }
                     exAgent.SetCellValue(i, Col, strWBBSTKNR);
                     exAgent.SetCellValue(i, Col + 5, tmpDQUANTITY);
