@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
-using System.Linq;
 using ReflectionStudio.Core.Events;
 
 namespace WPFExcelReport
@@ -315,11 +314,6 @@ namespace WPFExcelReport
 
         public void GetFREWORKReport(string fileType)
         {
-            #region Build Data Collection
-            var DOCREFSalesHeader = from dwWBBST in dsSource.Tables["WBBST"].AsEnumerable()
-                                    select dwWBBST;
-            #endregion
-
             #region variables
             string excelFilename;
             string strFileName = "";
@@ -363,11 +357,6 @@ namespace WPFExcelReport
         /// <param name="fileType"></param>
         public void GetFBURLINGReport(string fileType)
         {
-            #region Build Data Collection
-            var DOCREFSalesHeader = from dwWBBST in dsSource.Tables["WBBST"].AsEnumerable()
-                                    select dwWBBST;
-            #endregion
-
             #region variables
             string excelFilename;
             string strFileName = "";
@@ -408,11 +397,6 @@ namespace WPFExcelReport
         //雕刻无缝套卡
         public void GetGREWORKReport(string fileType)
         {
-            #region Build Data Collection
-            var DOCREFSalesHeader = from dwWBBST in dsSource.Tables["WBBST"].AsEnumerable()
-                                    select dwWBBST;
-            #endregion
-
             #region variables
             string excelFilename;
             string strFileName = "";
@@ -452,11 +436,6 @@ namespace WPFExcelReport
         //雕刻卷材
         public void GetGBURLINGReport(string fileType)
         {
-            #region Build Data Collection
-            var DOCREFSalesHeader = from dwWBBST in dsSource.Tables["WBBST"].AsEnumerable()
-                                    select dwWBBST;
-            #endregion
-
             #region variables
             string excelFilename;
             string strFileName = "";

@@ -41,7 +41,6 @@ namespace WPFExcelReport
             string TableName = "WBBST";
             DataSet dsTarget = new DataSet();
             DataSet dsResult = new DataSet();
-            DataTable dt = null;
             try
             {
                 #region 读取数据
@@ -58,8 +57,6 @@ namespace WPFExcelReport
                 if (dsResult.Tables.Count > 0)
                 {
                     dsResult.Tables[0].TableName = TableName;
-                    dt = dsResult.Tables[0];
-                    dt.TableName = TableName;
 
                     #region 转换comment数据
                     string strCol = "";
